@@ -1,7 +1,6 @@
 // Stand-in for the Windows service manager, which Mono does not implement on Linux: it lists the
 // stand-in tuning service only while the stand-in's data file exists. The service is Stopped
 // when the process starts, and Start() makes it Running for the rest of the process.
-using System;
 using IronCity.Core.Client;
 
 namespace System.ServiceProcess
