@@ -5,13 +5,10 @@ using ProfilesApi;
 namespace Example
 {
     /// <summary>
-    /// Calls every job of ProfilesApi and prints what comes back; given a profile ID, applies it
-    /// and prints the Default profile again.
+    /// Calls every job of ProfilesApi and prints what comes back; given a profile ID, applies it.
     /// </summary>
     public static class Program
     {
-        private const string DefaultProfileId = "b482f422-8810-4d32-acfe-fd4a2d93ab24";
-
         public static void Main(string[] args)
         {
             XtuProfiles xtuProfiles = new XtuProfiles();
@@ -31,7 +28,6 @@ namespace Example
             {
                 bool applied = xtuProfiles.ApplyProfile(args[0], out result);
                 Console.WriteLine("ApplyProfile " + args[0] + ": " + applied + " " + result);
-                PrintSettings(xtuProfiles, DefaultProfileId);
             }
 
             xtuProfiles.Uninitilize();

@@ -53,14 +53,15 @@ namespace ProfilesApi
 
             string xtuAssmPath = string.Empty;
 
-            // On a 64-bit OS the 64-bit Program Files folder is used, otherwise the x86 folder.
+            // On a 64-bit OS the 64-bit Program Files folder is used, otherwise the x86 folder, or
+            // Program Files where a 32-bit OS has no x86 folder.
             if (GetProcessorArchitecture() == 64)
             {
                 xtuAssmPath = string.Format(baseDir, Environment.GetEnvironmentVariable("ProgramFiles"), assemblyName);
             }
             else
             {
-                xtuAssmPath = string.Format(baseDir, Environment.GetEnvironmentVariable("ProgramFiles(x86)"), assemblyName);
+                xtuAssmPath = string.Format(baseDir, Environment.GetEnvironmentVariable("ProgramFiles(x86)") ?? Environment.GetEnvironmentVariable("ProgramFiles"), assemblyName);
             }
 
             try
@@ -187,8 +188,8 @@ namespace ProfilesApi
 
             bool profileFound = false;
 
-            // Starts as InvalidProfileID; errors not matched below keep it while the profile
-            // becomes null.
+            // Starts as InvalidProfileID; once the ID parses, errors not matched below give
+            // FailedToGetProfile while the profile becomes null.
             result = XtuProfileReturnCode.InvalidProfileID;
 
             ProfileSettings profile = new ProfileSettings();
@@ -198,6 +199,7 @@ namespace ProfilesApi
                 // Only checks that the ID is a GUID; a malformed ID throws FormatException and
                 // gives InvalidProfileID.
                 Guid parsedGuid = new Guid(profileID);
+                result = XtuProfileReturnCode.FailedToGetProfile;
 
                 if (profileID.Equals(defaultProfileGuid.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
@@ -231,7 +233,7 @@ namespace ProfilesApi
                         {
                             profile = CopyProfileData(profileInfo);
                             profileFound = true;
-                            result = XtuProfileReturnCode.Success;
+                            result = profile != null ? XtuProfileReturnCode.Success : XtuProfileReturnCode.FailedToGetProfile;
                             break;
                         }
                     }
@@ -293,7 +295,7 @@ namespace ProfilesApi
                 else
                 {
                     // SingleOrDefault throws if two profiles share an ID, and that exception gives
-                    // a plain false with the result still Success.
+                    // false with FailedToGetProfile.
                     profileInfo = clientLibrary.ProfileLibrary.GetProfiles().SingleOrDefault(p => p.ProfileId.Equals(profileID, StringComparison.InvariantCultureIgnoreCase));
                 }
 
@@ -353,6 +355,7 @@ namespace ProfilesApi
             }
             catch (Exception)
             {
+                result = XtuProfileReturnCode.FailedToGetProfile;
                 return false;
             }
 
@@ -366,7 +369,7 @@ namespace ProfilesApi
         private string FormatDisplayValue(ClientTuningControl clientTuningCtrl)
         {
             uint tControlId = clientTuningCtrl.Id;
-            decimal controlValue = clientTuningCtrl.ProposedValue;
+            decimal controlValue = clientTuningCtrl.DefaultValue;
             string controlUnits = clientTuningCtrl.Units;
             string controlEnumerator = clientTuningCtrl.Enumeration;
             decimal controlRatio = clientTuningCtrl.Ratio;
@@ -383,8 +386,8 @@ namespace ProfilesApi
                                                            76u
                                                        }.Concat(ControlIdHelper.CoreMaxTurboRatio).ToList();
 
-            // if ratio available multiple ratio by value
-            if (!controlRatio.Equals(decimal.Zero))
+            // if ratio available multiple ratio by value, but keep the automatic value unscaled
+            if (!controlRatio.Equals(decimal.Zero) && !controlValue.Equals(decimal.MaxValue))
             {
                 controlValue = controlValue * controlRatio;
             }
@@ -489,8 +492,7 @@ namespace ProfilesApi
 
                     t.Id = clientTuningCtrl.Id.ToString();
                     t.Name = clientTuningCtrl.Name;
-                    // The value is the control's default, but the display text is formatted from
-                    // its proposed value.
+                    // Both the value and the display text come from the control's default.
                     t.ActiveValue = new TuningValue() { Value = clientTuningCtrl.DefaultValue, Display = FormatDisplayValue(clientTuningCtrl) };
                     t.Units = clientTuningCtrl.Units;
                     t.IsSettable = !clientTuningCtrl.ReadOnly;

@@ -59,6 +59,11 @@ namespace ProfilesApi.Tests
             AssertApply(profiles, DefaultId, XtuProfileReturnCode.InitilizeMethodNotCalled);
         }
 
+        private static decimal[] LiveValues(params uint[] ids)
+        {
+            return ids.Select(id => IoC.Resolve<IClientLibrary>().Tuning.GetAvailableControls().Single(c => c.Id == id).ProposedValue).ToArray();
+        }
+
         [Fact]
         public void EveryCallWaitsForASuccessfulInitialize()
         {
@@ -113,8 +118,8 @@ namespace ProfilesApi.Tests
             Assert.Equal("Default", settings.Name);
             Assert.Equal("N/A", settings.Score);
             Assert.Equal(new uint[] { 10, 11, 12, 13, 14, 110, 120 }, settings.ControlSettings.Select(c => c.Id));
-            // Ratio, TrailLength with units, enumeration, Auto, undefined, zero on a core control,
-            // memory timing.
+            // Formatted from the defaults: ratio, TrailLength with units, enumeration, Auto with a
+            // ratio, undefined, zero on a core control, memory timing.
             Assert.Equal(new[] { "100.000 MHz", "125.00 W", "Enabled", "Auto", "N/A", "Default", "Default" }, settings.ControlSettings.Select(c => c.DisplayValue));
             // The value is the control's default, while it runs at 16.
             Assert.Equal("0", settings.ControlSettings[6].Value);
@@ -137,11 +142,12 @@ namespace ProfilesApi.Tests
             XtuProfiles profiles = Initialized();
 
             AssertApply(profiles, PerformanceId, XtuProfileReturnCode.Success);
-            Assert.Equal(new[] { "100.000 MHz", "150.00 W", "Disabled", "Auto", "N/A", "Default", "Default" }, Settings(profiles, DefaultId, XtuProfileReturnCode.Success).ControlSettings.Select(c => c.DisplayValue));
-            Assert.Equal(45m, IoC.Resolve<IClientLibrary>().Tuning.GetAvailableControls().Single(c => c.Id == 15).ProposedValue);
+            Assert.Equal(new[] { 150m, 0m, 45m }, LiveValues(11, 12, 15));
+            // The Default profile still shows the defaults.
+            Assert.Equal(new[] { "125.00 W", "Enabled" }, Settings(profiles, DefaultId, XtuProfileReturnCode.Success).ControlSettings.Skip(1).Take(2).Select(c => c.DisplayValue));
 
             AssertApply(profiles, DefaultId, XtuProfileReturnCode.Success);
-            Assert.Equal(new[] { "125.00 W", "Enabled" }, Settings(profiles, DefaultId, XtuProfileReturnCode.Success).ControlSettings.Skip(1).Take(2).Select(c => c.DisplayValue));
+            Assert.Equal(new[] { 125m, 1m }, LiveValues(11, 12));
         }
 
         [Fact]
@@ -176,6 +182,11 @@ namespace ProfilesApi.Tests
                 SaveAssembly(Path.Combine(root, "32"), "ResolveProbe32");
                 Assert.Equal("ResolveProbe32", Assembly.Load("ResolveProbe32").GetName().Name);
                 Assert.Null(XtuProfiles.CurrentDomain_AssemblyResolve(null, new ResolveEventArgs("ResolveMissing, Version=1.0.0.0")));
+
+                // A 32-bit OS has no x86 folder.
+                Environment.SetEnvironmentVariable("ProgramFiles(x86)", null);
+                SaveAssembly(Path.Combine(root, "64"), "ResolveProbeNoX86");
+                Assert.Equal("ResolveProbeNoX86", Assembly.Load("ResolveProbeNoX86").GetName().Name);
 
                 // A 32-bit process on a 64-bit OS.
                 Environment.SetEnvironmentVariable("PROCESSOR_ARCHITEW6432", "AMD64");
