@@ -198,7 +198,7 @@ namespace ProfilesApi
             {
                 // Only checks that the ID is a GUID; a malformed ID throws FormatException and
                 // gives InvalidProfileID.
-                Guid parsedGuid = new Guid(profileID);
+                new Guid(profileID);
                 result = XtuProfileReturnCode.FailedToGetProfile;
 
                 if (profileID.Equals(defaultProfileGuid.ToString(), StringComparison.InvariantCultureIgnoreCase))
