@@ -368,12 +368,12 @@ namespace ProfilesApi
         /// </summary>
         private string FormatDisplayValue(ClientTuningControl clientTuningCtrl)
         {
-            uint tControlId = clientTuningCtrl.Id;
+            uint controlId = clientTuningCtrl.Id;
             decimal controlValue = clientTuningCtrl.DefaultValue;
             string controlUnits = clientTuningCtrl.Units;
             string controlEnumerator = clientTuningCtrl.Enumeration;
             decimal controlRatio = clientTuningCtrl.Ratio;
-            uint controlTrialLength = clientTuningCtrl.TrailLength;
+            uint controlTrailLength = clientTuningCtrl.TrailLength;
 
             var allPackageAndRingControlIds =
                 ControlIdHelper.PackageVoltageControls.Select(x => x.OverrideId).Concat(
@@ -400,7 +400,7 @@ namespace ProfilesApi
             }
             else
             {
-                displayValue = controlValue.ToString("F" + controlTrialLength);
+                displayValue = controlValue.ToString("F" + controlTrailLength);
             }
 
             // decimal.MaxValue marks an automatic value and takes priority over every other
@@ -409,8 +409,8 @@ namespace ProfilesApi
             {
                 displayValue = "Auto";
             }
-            else if ((controlValue.Equals(decimal.Zero) && (coreControlIds.Contains(tControlId) || allPackageAndRingControlIds.Contains(tControlId) || ((tControlId & 0xD0000000) == 0xD0000000)) ||
-                      ControlIdHelper.MemoryPointTimingControls.Contains(tControlId)) || (tControlId == 1))
+            else if ((controlValue.Equals(decimal.Zero) && (coreControlIds.Contains(controlId) || allPackageAndRingControlIds.Contains(controlId) || ((controlId & 0xD0000000) == 0xD0000000)) ||
+                      ControlIdHelper.MemoryPointTimingControls.Contains(controlId)) || (controlId == 1))
             {
                 displayValue = DefaultProfileName;
             }
