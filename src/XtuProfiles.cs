@@ -488,17 +488,17 @@ namespace ProfilesApi
             {
                 if (!clientTuningCtrl.ReadOnly)
                 {
-                    TuningControlItem t = new TuningControlItem();
+                    TuningControlItem controlItem = new TuningControlItem();
 
-                    t.Id = clientTuningCtrl.Id.ToString();
-                    t.Name = clientTuningCtrl.Name;
+                    controlItem.Id = clientTuningCtrl.Id.ToString();
+                    controlItem.Name = clientTuningCtrl.Name;
                     // Both the value and the display text come from the control's default.
-                    t.ActiveValue = new TuningValue() { Value = clientTuningCtrl.DefaultValue, Display = FormatDisplayValue(clientTuningCtrl) };
-                    t.Units = clientTuningCtrl.Units;
-                    t.IsSettable = !clientTuningCtrl.ReadOnly;
-                    t.IsEnabled = clientTuningCtrl.Enabled;
+                    controlItem.ActiveValue = new TuningValue() { Value = clientTuningCtrl.DefaultValue, Display = FormatDisplayValue(clientTuningCtrl) };
+                    controlItem.Units = clientTuningCtrl.Units;
+                    controlItem.IsSettable = !clientTuningCtrl.ReadOnly;
+                    controlItem.IsEnabled = clientTuningCtrl.Enabled;
 
-                    defaultProfile.Controls.Add(t);
+                    defaultProfile.Controls.Add(controlItem);
                 }
             }
             return defaultProfile;
